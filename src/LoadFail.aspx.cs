@@ -1,0 +1,42 @@
+using System;
+using System.ComponentModel;
+using System.Web;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+namespace cz.belletix.isor.Frame
+{
+	/// <summary>
+	/// Zobrazi zpravu Msg o chybe nacteni.
+	/// </summary>
+	public class LoadFail : BaseControl
+	{
+		protected System.Web.UI.WebControls.Label Label_Msg;
+		public string Msg;
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+
+		protected void Page_Load(object sender, System.EventArgs e)
+		{
+			Label_Msg.Text = Msg;
+		}
+	}
+}
