@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using System.Web.SessionState;
 using cz.belletix.db;
+using cz.belletix.isor.Utils;
 
 namespace cz.belletix.isor.Frame
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using cz.belletix.db;
-using cz.belletix.isor.Dbms.Export;
 using cz.belletix.isor.Utils;
-using cz.belletix.Utils;
 using log4net;
 using System.Reflection;
 
@@ -17,9 +15,6 @@ using System.Web.UI.HtmlControls;
 using System.Data;
 
 
-using cz.belletix.isor.Dbms;
-using cz.belletix.isor.Prestanek;
-using cz.belletix.isor.Dbms.Exceptions;
 
 using System.Configuration;
 
@@ -486,7 +481,7 @@ namespace cz.belletix.isor.Frame
                 Control scrCtrl = LoadControl(Request.ApplicationPath + "/app/" + "SaveScroll.ascx");
 
                 // SaveScrolling and RestoreScrolling find the hidden field by the path
-                // "ContentPlaceHolder_Scroll:SaveScroll:__SAVESCROLLY", so this ID and the
+                // "ContentPlaceHolder_Scroll$SaveScroll$__SAVESCROLLY", so this ID and the
                 // placeholder name must not change.
                 scrCtrl.ID = "SaveScroll";
                 this.Div_Scroll.Controls.Add(scrCtrl);
@@ -510,7 +505,7 @@ namespace cz.belletix.isor.Frame
             {
                 // When the control is missing, FindControl gives null and reading Value throws.
                 // The error is logged and the page goes on.
-                string scrollPosInHiddenField = ((HtmlInputHidden)mp.FindControl("ContentPlaceHolder_Scroll:SaveScroll:__SAVESCROLLY")).Value;
+                string scrollPosInHiddenField = ((HtmlInputHidden)mp.FindControl("ContentPlaceHolder_Scroll$SaveScroll$__SAVESCROLLY")).Value;
                 Session.Add("SCROLLY", scrollPosInHiddenField);
             }
             catch(Exception exc)
@@ -526,7 +521,7 @@ namespace cz.belletix.isor.Frame
             // removed, so the browser does not scroll.
             if (!String.IsNullOrEmpty(scrolly) && scrolly != "0")
             {
-                ((HtmlInputHidden)mp.FindControl("ContentPlaceHolder_Scroll:SaveScroll:__SAVESCROLLY")).Value = scrolly;
+                ((HtmlInputHidden)mp.FindControl("ContentPlaceHolder_Scroll$SaveScroll$__SAVESCROLLY")).Value = scrolly;
                 HttpContext.Current.Session.Remove("SCROLLY");
 
                 ((HtmlGenericControl)mp.FindControl("body")).Attributes["onload"] = "restoreScroll();";
@@ -588,6 +583,7 @@ namespace cz.belletix.isor.Frame
         /// </summary>
         private void InitializeComponent()
         {
+            this.Load += new System.EventHandler(this.Page_Load);
         }
 
         /// <summary>

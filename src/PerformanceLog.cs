@@ -120,7 +120,7 @@ namespace cz.belletix.isor.Frame
 
 				ParameterCollection p = new ParameterCollection(aDb);
 				p.AddLong("ID", aIdLog);
-				p.AddDateTime("C", aCode);
+				p.AddString("C", aCode);
 
 				aDb.ExecuteNonQuery(sql, p);
 			}catch(Exception ex)

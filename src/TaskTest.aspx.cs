@@ -4,9 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using cz.belletix.isor.Utils;
 using NORSATIX.Isor.Common.Utils;
-using NORSATIX.Isor.Common.Utils.SqlBuilders;
 using NORSATIX.Isor.Common.Services;
-using cz.belletix.isor.Frame.service;
 using log4net;
 
 namespace cz.belletix.isor.Frame

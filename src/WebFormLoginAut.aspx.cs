@@ -8,6 +8,7 @@ namespace cz.belletix.isor.Frame
     using System.Web.Caching;
 
     using NORSATIX.Isor.Common.Services;
+    using cz.belletix.isor.Utils;
 
     using log4net;
 

@@ -53,10 +53,10 @@ namespace NORSATIX.Isor.Web.UI.Controls
         protected void PageLoad(bool CanBeSubpageOfPage)
         {
             // Nastavení historie stejně jako v hlavní stránce pro případ, že se nenačítá přes MainFrame.
-            Util.SetHistoryExtra("History_" + this.PageName);
+            SetHistoryExtra("History_" + this.PageName);
             // Same history keys as the main page, so history is also kept when the control is not
             // loaded through MainFrame.
-            Util.SetHistory("History_" + this.PageName, mMainFrame.GetParams().PgUrl);
+            SetHistory("History_" + this.PageName, mMainFrame.GetParams().PgUrl);
 
             // Zaznamenání posledních zobrazených stránek do zásobníku. Tento zásobník lze využít pro tlačítko "zpět".
             if (!this.Page.IsPostBack)
