@@ -68,6 +68,7 @@ namespace cz.belletix.isor.Frame
             {
                 // Send friendly message to client and send exception info too.
                 Session["ErrorInfo"] = GetErrorInfo(ex);
+                Server.ClearError();
                 // false ends the response without aborting the thread inside the error handler.
                 Response.Redirect(Request.ApplicationPath + "/pub/GenericError.aspx?IdTab=" + tab, false);
             }

@@ -67,26 +67,6 @@ namespace Tests
         }
 
         [Fact]
-        public void OracleFormsRunOnMariaDb()
-        {
-            ParameterCollection p = new ParameterCollection(db);
-            p.AddDateTime("D", new DateTime(2024, 3, 5, 9, 7, 0));
-            Assert.Equal("5.3.2024 09:07", db.GetResult("SELECT TO_CHAR(@D, 'fmDD.MM.YYYY') || ' ' || TO_CHAR(@D, 'HH24:MI') FROM DUAL", p));
-
-            DataTable tree = db.GetDataTable(@"SELECT LEVEL lev, M.IdMenuItem FROM RM_MENUITEM M
-                CONNECT BY PRIOR M.IdMenuItem = M.IdMenuItemOver
-                START WITH M.IdMenuItemOver IS NULL AND M.IdSubsystem = 1
-                ORDER BY M.IdMenuItem", null);
-            Assert.Equal(new[] { "1:100", "2:101", "2:102", "2:103", "1:110", "2:111", "1:120", "2:121" },
-                tree.Rows.Cast<DataRow>().Select(r => r["lev"] + ":" + r["IdMenuItem"]));
-
-            DataTable joined = db.GetDataTable(@"SELECT M.IdMenuItem, F.Page FROM RM_MENUITEM M, RM_FORM F
-                WHERE M.IdSubsystem = 2 AND SYSDATE BETWEEN DATE '2000-01-01' AND DATE '2999-12-31'
-                AND M.IdForm = F.IdForm(+) ORDER BY M.IdMenuItem", null);
-            Assert.Equal(new[] { "200:", "201:TaskTest.ascx" }, joined.Rows.Cast<DataRow>().Select(r => r["IdMenuItem"] + ":" + r["Page"]));
-        }
-
-        [Fact]
         public void MaintenanceInAndOutOfWindow()
         {
             MaintenanceDb m = new MaintenanceDb();

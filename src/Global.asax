@@ -1,0 +1,1 @@
+<%@ Application Inherits="cz.belletix.isor.Frame.Global" Language="C#" %>
