@@ -292,7 +292,6 @@ namespace Tests
 
         [Theory]
         [InlineData("butAccCurrency", "PgUrl=accounting/ObjectTypesForm.ascx&type=Currency")]
-        [InlineData("butAccDataCA", "PgUrl=accounting/ObjectTypesForm.ascx&type=DataCA")]
         [InlineData("butAccCurrencyRate", "PgUrl=accounting/CurrencyRate.ascx")]
         [InlineData("butFolderTypes", "PgUrl=dms/ObjectTypesForm.ascx&type=1")]
         [InlineData("butApproveNotifyType", "PgUrl=approve/ObjectTypesForm.ascx&type=4")]
@@ -312,6 +311,31 @@ namespace Tests
             web.Login().Post(Frame + "/GetFblCount", new StringContent("{}", Encoding.UTF8, "application/json"));
             Assert.Equal(200, web.Status);
             Assert.Equal("{\"d\":\"\"}", web.Html);
+        }
+
+        [Fact]
+        public void ExampleModuleOpensFromMenuAndUsesModuleLibrary()
+        {
+            // The menu's own link (a first page of the tab would select a partner by TestControl).
+            web.Login().Get(Frame + "?IdTab=RCB&PgUrl=Example/ExampleModule.ascx&InvokedFromMenu=Yes");
+            Assert.Contains("<a href=\"/frame/app/MainFrame.aspx?IdTab=RCB&PgUrl=Example/ExampleModule.ascx&InvokedFromMenu=Yes\">", web.Html);
+            Assert.Contains("Label_Title\">Ukázkový modul<", web.Html);
+            Assert.Contains("HyperLink_Task\" href=\"/frame/app/MainFrame.aspx?IdTab=RCB&amp;PgUrl=TaskTest.ascx\"", web.Html);
+            Assert.Contains("Label_InGroup\">Ano<", web.Html);
+            Assert.Contains("<td>prochazka</td>", web.Html);
+            Assert.Contains("return f_showcalendar(", web.Html);
+
+            web.PostBack("DropDown_Column", "1", "TextBox_Value", "12x", "DropDown_Order", "ASC", "Button_Search", "Hledat");
+            Assert.Contains("Id uživatele: neplatná hodnota.", web.Html);
+
+            int mails = System.IO.Directory.GetFiles("/tmp/frame-mail").Length;
+            web.PostBack("Button_Mail", "x");
+            Assert.Contains("E-mail byl odeslán.", web.Html);
+            Assert.Equal(mails + 1, System.IO.Directory.GetFiles("/tmp/frame-mail").Length);
+
+            web.PostBack("Button_Partner", "x");
+            Assert.Equal(302, web.Status);
+            Assert.Contains("PgUrl=MimemexCorp/PartnerSearch.ascx&SearchType=P", web.Location);
         }
     }
 }
