@@ -6,4 +6,12 @@ cd "$ROOT"
 dotnet build tests/Tests.csproj -nologo || exit 1
 trap './site.sh stop' EXIT
 ./site.sh start || exit 1
-MONO_IOMAP=all mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe tests/bin/Tests.dll "$@"
+mkdir -p run
+MONO_IOMAP=all mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe tests/bin/Tests.dll "$@" | tee run/xunit.log
+rc=${PIPESTATUS[0]}
+# The runner's summary as a plain closing line.
+sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' run/xunit.log |
+    while read -r total errors failed skipped; do
+        echo "xunit: $((total - failed - skipped)) passed, $((failed + errors)) failed, $skipped skipped"
+    done
+exit $rc
