@@ -6,7 +6,6 @@ cd "$ROOT"
 dotnet build tests/Tests.csproj -nologo || exit 1
 trap './site.sh stop' EXIT
 ./site.sh start || exit 1
-mkdir -p run
 MONO_IOMAP=all mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe tests/bin/Tests.dll "$@" | tee run/xunit.log
 rc=${PIPESTATUS[0]}
 # The runner's summary as a plain closing line.
