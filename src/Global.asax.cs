@@ -17,9 +17,9 @@ namespace cz.belletix.isor.Frame
 
         protected void Application_Start(Object sender, EventArgs e)
         {
+            log4net.Config.XmlConfigurator.Configure();
             Db.InitConnectionString();
             TIFConnector.InitTIFConnector();
-            log4net.Config.XmlConfigurator.Configure();
             log.Info("Application started.");
             // These objects are stored once and read on every log event, giving the layout
             // per-request Url, User and Host values.

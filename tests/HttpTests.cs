@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Globalization;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -336,6 +337,19 @@ namespace Tests
             web.PostBack("Button_Partner", "x");
             Assert.Equal(302, web.Status);
             Assert.Contains("PgUrl=MimemexCorp/PartnerSearch.ascx&SearchType=P", web.Location);
+        }
+
+        [Fact]
+        public void StartInitializesConnector()
+        {
+            web.Get("/pub/WebFormLogin2.aspx");
+            string[] lines;
+            using (FileStream log = new FileStream(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../run/frame.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                lines = new StreamReader(log).ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            // The lines the connector writes on a successful init, just before the last start.
+            int start = Array.FindLastIndex(lines, l => l.EndsWith("Application started."));
+            Assert.EndsWith("DapiConnector a DapiClient pro SALEM uspesne inicializovan.", lines[start - 2]);
+            Assert.EndsWith("InvocationClient uspesne inicializovan.", lines[start - 1]);
         }
     }
 }
