@@ -127,6 +127,15 @@ namespace Tests
         }
 
         [Fact]
+        public void FramePostBackRestoresScrollPosition()
+        {
+            web.Login().Get(Frame + "?IdTab=RCB");
+            web.PostBack("__SAVESCROLLY", "300");
+            Assert.Equal("300", web.Value("__SAVESCROLLY"));
+            Assert.Contains("onload=\"restoreScroll();\"", web.Html);
+        }
+
+        [Fact]
         public void RefusedPageGivesAccessDenied()
         {
             string html = web.Login().Get(Frame + "?IdTab=RCB&PgUrl=Rcb/PartnerList.ascx", Frame + "?IdTab=RCB");
@@ -191,6 +200,29 @@ namespace Tests
         }
 
         [Fact]
+        public void PlannedMaintenanceIsAnnouncedInFrame()
+        {
+            DateTime from = new DateTime(DateTime.Now.Year + 1, 3, 5, 9, 5, 0);
+            DBLib db = WebClientHelper.Db();
+            try
+            {
+                ParameterCollection p = new ParameterCollection(db);
+                p.AddDateTime("F", from);
+                p.AddDateTime("T", from.AddHours(2));
+                db.ExecuteNonQuery("INSERT INTO RM_MAINTENANCE (IDMAINTENANCE, REASON, IDUSERSETTEDBY, VALIDFROM, VALIDTO) VALUES (951, 'Nová verze', 1, @F, @T)", p);
+                string html = web.Login().Get(Frame);
+                Assert.Equal(200, web.Status);
+                Assert.Contains("<div id=\"maintenance\">Je naplánována údržba systému.&nbsp;&nbsp;Důvod: Nová verze.&nbsp;&nbsp;Od: 5.3." + from.Year
+                    + " 09:05.&nbsp;&nbsp;Do: 5.3." + from.Year + " 11:05.&nbsp;&nbsp;Nastavil: Novák Jan.</div>", html);
+            }
+            finally
+            {
+                db.ExecuteNonQuery("DELETE FROM RM_MAINTENANCE WHERE IDMAINTENANCE = 951", null);
+                db.Close();
+            }
+        }
+
+        [Fact]
         public void LogoutEndsSignIn()
         {
             Assert.Contains("Byli jste odhlášeni.", web.Login().Get("/pub/Logout.aspx"));
@@ -241,7 +273,9 @@ namespace Tests
 
         private static DataRow LogRow(DBLib db, string id)
         {
-            return db.GetDataTable("SELECT * FROM RM_LOGPERFORMANCE WHERE IDLOG = " + long.Parse(id), null).Rows[0];
+            ParameterCollection p = new ParameterCollection(db);
+            p.AddLong("ID", long.Parse(id));
+            return db.GetDataTable("SELECT * FROM RM_LOGPERFORMANCE WHERE IDLOG = @ID", p).Rows[0];
         }
 
         [Fact]
@@ -275,13 +309,17 @@ namespace Tests
 
                 // N: the update fails; here its query is stopped while the row is locked.
                 db.BeginTransaction();
-                db.ExecuteNonQuery("UPDATE RM_LOGPERFORMANCE SET EXTRACODE = 'lock' WHERE IDLOG = " + long.Parse(id), null);
+                ParameterCollection p = new ParameterCollection(db);
+                p.AddLong("ID", long.Parse(id));
+                db.ExecuteNonQuery("UPDATE RM_LOGPERFORMANCE SET EXTRACODE = 'lock' WHERE IDLOG = @ID", p);
                 Task<string> answer = Task.Run(() => web.Get("/app/ClientTimeService.ashx?id=" + id + "&ClientTime=2024/1/2/3/4/9"));
                 DBLib killer = WebClientHelper.Db();
                 long blocked = 0;
                 for (int i = 0; i < 100 && blocked == 0; i++, Thread.Sleep(100))
                     blocked = killer.GetLongResult("SELECT ID FROM information_schema.PROCESSLIST WHERE INFO LIKE 'UPDATE RM_LOGPERFORMANCE SET CLIENTRESPONSE%'", null);
-                killer.ExecuteNonQuery("KILL QUERY " + blocked, null);
+                ParameterCollection k = new ParameterCollection(killer);
+                k.AddLong("ID", blocked);
+                killer.ExecuteNonQuery("KILL QUERY @ID", k);
                 killer.Close();
                 Assert.Equal("N", answer.Result);
             }
@@ -337,6 +375,15 @@ namespace Tests
             web.PostBack("Button_Partner", "x");
             Assert.Equal(302, web.Status);
             Assert.Contains("PgUrl=MimemexCorp/PartnerSearch.ascx&SearchType=P", web.Location);
+        }
+
+        [Fact]
+        public void HistoryKeepsExampleModuleOpenedFromMenu()
+        {
+            // The frame's first page starts the session's history; the module then adds itself to it.
+            web.Login().Get(Frame + "?IdTab=RCB&PgUrl=TaskTest.ascx");
+            web.Get(Frame + "?IdTab=RCB&PgUrl=Example/ExampleModule.ascx&InvokedFromMenu=Yes");
+            Assert.Contains("id=\"ctl00_hl_history_1\" class=\"aspNetDisabled\">Ukázkový modul</a>", web.Html);
         }
 
         [Fact]
