@@ -78,7 +78,7 @@ namespace Tests
             m.ShowMaintenance(db, "Upgrade.aspx"); // bez udrzby nepotrebuje HttpContext
 
             DateTime from = new DateTime(DateTime.Now.Year + 1, 3, 5, 9, 5, 0);
-            AddMaintenance(901, from, from.AddHours(2));
+            WebClientHelper.AddMaintenance(db, 901, "Nová verze", from, from.AddHours(2));
             Assert.True(m.WillBeMaintenanced(db));
             Assert.Equal("Nová verze", m.reason);
             Assert.Equal("Novák Jan", m.user);
@@ -87,7 +87,7 @@ namespace Tests
             Assert.False(isInMaintenance());
 
             DateTime now = DateTime.Now;
-            AddMaintenance(902, now.AddHours(-1), now.AddHours(1));
+            WebClientHelper.AddMaintenance(db, 902, "Nová verze", now.AddHours(-1), now.AddHours(1));
             Assert.True(isInMaintenance());
             Assert.Equal(now.AddHours(-1).ToString("d.M.yyyy HH:mm", CultureInfo.InvariantCulture), m.validFrom);
         }
@@ -238,16 +238,6 @@ namespace Tests
         {
             MethodInfo mi = typeof(MainPage).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance);
             return (T)mi.Invoke(new MainPage(), new[] { db, id });
-        }
-
-        private void AddMaintenance(int id, DateTime from, DateTime to)
-        {
-            ParameterCollection p = new ParameterCollection(db);
-            p.AddInt("ID", id);
-            p.AddDateTime("F", from);
-            p.AddDateTime("T", to);
-            db.ExecuteNonQuery(@"INSERT INTO RM_MAINTENANCE (IDMAINTENANCE, REASON, IDUSERSETTEDBY, VALIDFROM, VALIDTO)
-                VALUES (@ID, 'Nová verze', 1, @F, @T)", p);
         }
 
         private static UserIdentity Identity(int idUser, string name)

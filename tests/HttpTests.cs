@@ -175,11 +175,7 @@ namespace Tests
             DBLib db = WebClientHelper.Db();
             try
             {
-                ParameterCollection p = new ParameterCollection(db);
-                p.AddString("R", "Nasazení verze 2.0");
-                p.AddDateTime("F", from);
-                p.AddDateTime("T", to);
-                db.ExecuteNonQuery("INSERT INTO RM_MAINTENANCE (IDMAINTENANCE, REASON, IDUSERSETTEDBY, VALIDFROM, VALIDTO) VALUES (950, @R, 1, @F, @T)", p);
+                WebClientHelper.AddMaintenance(db, 950, "Nasazení verze 2.0", from, to);
 
                 foreach (string page in new[] { Frame, "/pub/WebFormLogin2.aspx" })
                 {
@@ -206,10 +202,7 @@ namespace Tests
             DBLib db = WebClientHelper.Db();
             try
             {
-                ParameterCollection p = new ParameterCollection(db);
-                p.AddDateTime("F", from);
-                p.AddDateTime("T", from.AddHours(2));
-                db.ExecuteNonQuery("INSERT INTO RM_MAINTENANCE (IDMAINTENANCE, REASON, IDUSERSETTEDBY, VALIDFROM, VALIDTO) VALUES (951, 'Nová verze', 1, @F, @T)", p);
+                WebClientHelper.AddMaintenance(db, 951, "Nová verze", from, from.AddHours(2));
                 string html = web.Login().Get(Frame);
                 Assert.Equal(200, web.Status);
                 Assert.Contains("<div id=\"maintenance\">Je naplánována údržba systému.&nbsp;&nbsp;Důvod: Nová verze.&nbsp;&nbsp;Od: 5.3." + from.Year

@@ -110,6 +110,17 @@ namespace Tests
             return new DBLib(ConnectionString);
         }
 
+        /// <summary>A maintenance row set by user 1 (Novák Jan).</summary>
+        public static void AddMaintenance(DBLib db, int id, string reason, DateTime from, DateTime to)
+        {
+            ParameterCollection p = new ParameterCollection(db);
+            p.AddInt("ID", id);
+            p.AddString("R", reason);
+            p.AddDateTime("F", from);
+            p.AddDateTime("T", to);
+            db.ExecuteNonQuery("INSERT INTO RM_MAINTENANCE (IDMAINTENANCE, REASON, IDUSERSETTEDBY, VALIDFROM, VALIDTO) VALUES (@ID, @R, 1, @F, @T)", p);
+        }
+
         public void Dispose()
         {
             http.Dispose();
