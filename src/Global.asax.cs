@@ -67,7 +67,8 @@ namespace cz.belletix.isor.Frame
             if (customErrors == null || customErrors.ToUpper() != "OFF")
             {
                 // Send friendly message to client and send exception info too.
-                Session["ErrorInfo"] = GetErrorInfo(ex);
+                if (Context.Session != null)
+                    Session["ErrorInfo"] = GetErrorInfo(ex);
                 Server.ClearError();
                 // false ends the response without aborting the thread inside the error handler.
                 Response.Redirect(Request.ApplicationPath + "/pub/GenericError.aspx?IdTab=" + tab, false);

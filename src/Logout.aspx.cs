@@ -27,7 +27,7 @@ namespace cz.belletix.isor.Frame {
 					UserIdentity.Current.AuthName
 					));
 				Authentication.Logout();
-                Response.Cookies.Remove("HeaderInfo");
+                Response.Cookies["HeaderInfo"].Expires = DateTime.Now.AddDays(-1);
 				HttpContext.Current.Response.Cookies.Add(rcookie);		
 				FormsAuthenticationTicket authTicket = System.Web.Security.FormsAuthentication.Decrypt( rcookie.Value ) ;
 				UserIdentity ident = new UserIdentity(authTicket);
@@ -44,7 +44,7 @@ namespace cz.belletix.isor.Frame {
 			else 
 			{
                 Authentication.Logout();
-                Response.Cookies.Remove("HeaderInfo");
+                Response.Cookies["HeaderInfo"].Expires = DateTime.Now.AddDays(-1);
                 Utils.Util.RemoveSessionLoggedUser(HttpContext.Current.ApplicationInstance.Application, HttpContext.Current.Session.SessionID);
 			}
 		}

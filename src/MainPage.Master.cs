@@ -1039,11 +1039,11 @@ namespace cz.belletix.isor.Frame {
 
 			if (!isP2ok) {
 				partnerName = dr["Name"].ToString();
-				partnerRcIco = dr["IdentNumber"].ToString();
+				partnerRcIco = dr["IdentificationNumber"].ToString();
 			}
 			else {
 				partnerName = string.Format("{0} {1}", dr["Surname"], dr["FirstName1"]);
-				partnerRcIco = dr["IdentificationNumber"].ToString();
+				partnerRcIco = dr["IdentNumber"].ToString();
 			}
 		}
 

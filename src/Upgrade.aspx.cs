@@ -21,7 +21,7 @@ namespace cz.belletix.isor.Frame
 		protected void Page_Load(object sender, System.EventArgs e)
         {
             Authentication.Logout();
-            Response.Cookies.Remove("HeaderInfo");
+            Response.Cookies["HeaderInfo"].Expires = DateTime.Now.AddDays(-1);
             Util.RemoveSessionLoggedUser(System.Web.HttpContext.Current.ApplicationInstance.Application, System.Web.HttpContext.Current.Session.SessionID);
 
           	string reason = string.Empty;

@@ -119,7 +119,7 @@ namespace cz.belletix.isor.Frame
 
                 DataRow dr = GetUser(Db.GetConnectionDB(), this.IdAdminUser);
 
-                return String.Format("{0} ({1} {2})", this.Name, dr["SurName"], dr["FirstName"]);
+                return dr == null ? Name : String.Format("{0} ({1} {2})", this.Name, dr["SurName"], dr["FirstName"]);
             }
 
         }

@@ -29,10 +29,10 @@ namespace cz.belletix.isor.Frame
             ValidatorUserName.ErrorMessage = GetString("Login2_EmptyUserName");
             ValidatorPassword.ErrorMessage = GetString("Login2_EmptyPassword");
 
-            if (!IsPostBack && Request.QueryString["user"] != null && Request.QueryString["pass"] != null)
+            if (!IsPostBack && Request.Form["user"] != null && Request.Form["pass"] != null)
             {
-                EditUserName.Value = Request.QueryString["user"];
-                EditPassword.Value = Request.QueryString["pass"];
+                EditUserName.Value = Request.Form["user"];
+                EditPassword.Value = Request.Form["pass"];
                 ButtonLogin_Click(null, null);
             }
 

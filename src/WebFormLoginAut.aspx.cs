@@ -29,7 +29,8 @@ namespace cz.belletix.isor.Frame
             md.ShowMaintenance(Db.GetConnectionDB(), "Upgrade.aspx");
 
             LogInUser(this);
-            Authentication.RedirectFromLoginPage(Context, MainFrame.PgUrl);
+            if (Context.User.Identity is UserIdentity)
+                Authentication.RedirectFromLoginPage(Context, MainFrame.PgUrl);
         }
 
         public static void LogInUser()

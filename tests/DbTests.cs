@@ -205,7 +205,7 @@ namespace Tests
             UserIdentity novak = Identity(1, "Novák Jan");
             Partner sd = SubjectDirectory.GetPartnerByIdPartner(db, 2000001, novak.ShortName);
             Assert.Equal("Stavby Morava s.r.o.", sd.Name);
-            Assert.Equal("25596641", sd.IdentNumber);
+            Assert.Equal("25596641", sd.IdentificationNumber);
             Assert.Null(SubjectDirectory.GetPartnerByIdPartner(db, 5, novak.ShortName));
 
             string message;

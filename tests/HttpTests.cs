@@ -63,6 +63,9 @@ namespace Tests
         [Fact]
         public void PasswordLoginGoesToFrame()
         {
+            // A password in the URL signs nobody in.
+            web.Get("/pub/WebFormLogin2.aspx?user=novak&pass=heslo");
+            Assert.Equal(200, web.Status);
             LoginByForm("novak", "heslo");
             Assert.Equal(302, web.Status);
             Assert.Equal("/frame/app/MainFrame.aspx", web.Location);
@@ -86,16 +89,28 @@ namespace Tests
         [InlineData("/frame/app/MainFrame.aspx?IdTab=ADMIN", "/frame/app/MainFrame.aspx?IdTab=ADMIN")]
         [InlineData("http://example.com/", "/frame/app/MainFrame.aspx")]
         [InlineData("//example.com/", "/frame/app/MainFrame.aspx")]
-        public void QueryLoginKeepsOnlyLocalReturnUrl(string returnUrl, string location)
+        public void PostedLoginKeepsOnlyLocalReturnUrl(string returnUrl, string location)
         {
-            web.Get("/pub/WebFormLogin2.aspx?user=novak&pass=heslo&ReturnUrl=" + HttpUtility.UrlEncode(returnUrl));
-            Assert.Equal(302, web.Status);
+            web.Login("novak", "heslo", "?ReturnUrl=" + HttpUtility.UrlEncode(returnUrl));
             Assert.Equal(location, web.Location);
         }
 
         [Fact]
         public void AutomaticLoginSignsInServersAccount()
         {
+            DBLib db = WebClientHelper.Db();
+            try
+            {
+                // The server's account is Procházka's: without automatic login for him the page stays with its message.
+                db.ExecuteNonQuery("UPDATE RM_USER SET AUTHAUTOMATIC = 'N' WHERE IDUSER = 3", null);
+                Assert.Contains("alert('Uživatel nebyl v ISOR nalezen: ", web.Get("/pub/WebFormLoginAut.aspx"));
+                Assert.Equal(200, web.Status);
+            }
+            finally
+            {
+                db.ExecuteNonQuery("UPDATE RM_USER SET AUTHAUTOMATIC = 'Y' WHERE IDUSER = 3", null);
+                db.Close();
+            }
             web.Get("/pub/WebFormLoginAut.aspx");
             Assert.Equal("/frame/app/MainFrame.aspx", web.Location);
             Assert.Contains(">Procházka Karel</a>", web.Follow());
@@ -262,6 +277,10 @@ namespace Tests
             string html = web.Follow();
             Assert.Contains("id=\"HyperLink_OK\" href=\"/frame/app/MainFrame.aspx?IdTab=RCB\"", html);
             Assert.Contains("href=\"javascript:alert(&#39;Input string was not in a correct format.\\r\\nRequest path: /frame/app/MainFrame.aspx?PgUrl=TaskTest.ascx\\r\\nURL: ", html);
+
+            // An error before the session is read (a page that does not exist) still ends on the friendly page.
+            web.Get("/pub/NoSuchPage.aspx");
+            Assert.Equal("/frame/pub/GenericError.aspx?IdTab=", web.Location);
         }
 
         private static DataRow LogRow(DBLib db, string id)

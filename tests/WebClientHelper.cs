@@ -97,10 +97,10 @@ namespace Tests
             return Post(Response.RequestMessage.RequestUri.ToString(), new FormUrlEncodedContent(form));
         }
 
-        /// <summary>Signs in by the login page's ?user=&amp;pass= form.</summary>
-        public WebClientHelper Login(string user = "novak", string password = "heslo")
+        /// <summary>Signs in by posting user and pass to the login page (query = its query string).</summary>
+        public WebClientHelper Login(string user = "novak", string password = "heslo", string query = "")
         {
-            Get("/pub/WebFormLogin2.aspx?user=" + user + "&pass=" + password);
+            Post("/pub/WebFormLogin2.aspx" + query, new FormUrlEncodedContent(new Dictionary<string, string> { { "user", user }, { "pass", password } }));
             Assert.Equal(302, Status);
             return this;
         }
